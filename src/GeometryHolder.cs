@@ -63,8 +63,6 @@ using Point3D = System.Windows.Media.Media3D.Point3D;
                     }
                     wpfGraphics.GeometryModel3Ds.Clear();
                 }
-            // Plain Model3D entries are removed from the scene but the list is not emptied, so a
-            // later clear removes them again.
             if (wpfGraphics.Models3Ds != null)
                 if (wpfGraphics.Models3Ds.Count > 0)
                 {
@@ -72,6 +70,7 @@ using Point3D = System.Windows.Media.Media3D.Point3D;
                     {
                         _visualChildrenGroup.Children.Remove(geometrys);
                     }
+                    wpfGraphics.Models3Ds.Clear();
                 }
         }
 

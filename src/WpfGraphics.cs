@@ -19,8 +19,8 @@ using Caliburn.Micro;
         {
             if (GeomHolder == null)
                 GeomHolder = IoC.Get<IGeometryHolder>();
-            // Clear() with no argument is the full clear, same as Clear(true).
-            GeomHolder.Clear(this, true);
+            // Clear() with no argument is the partial clear, same as Clear(false).
+            GeomHolder.Clear(this, false);
 
         }
         public void Clear(bool everything)
