@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq.Expressions;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
@@ -101,7 +103,7 @@ namespace Plugin.SnapGraphicsAction
         /// Acts only if a snap was ever started; unchecking runs Start(false) before the graphics
         /// are cleared.
         /// </summary>
-        public void Handle(RequestActionAbortMessage message)
+        public Task HandleAsync(RequestActionAbortMessage message, CancellationToken cancellationToken)
         {
             if (_snap != null)
             {               
@@ -112,6 +114,7 @@ namespace Plugin.SnapGraphicsAction
                 if (_recorded_positions != null)
                     _recorded_positions.Clear();
             }
+            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -400,12 +403,13 @@ namespace Plugin.SnapGraphicsAction
                 X = mousePosition.X + 50d,
                 Y = mousePosition.Y + 50d
             };
-            _eventAggregator.Publish(toolTipDisplayMessage);
+            _eventAggregator.PublishOnUIThreadAsync(toolTipDisplayMessage);
         }
        
-        public void Handle(SnapResultMessage message)
+        public Task HandleAsync(SnapResultMessage message, CancellationToken cancellationToken)
         {
             PostMessage(_tooltipText, message.SnapResultText, message.MousePosition);
+            return Task.CompletedTask;
         }
 
         Vector3 _surfaceNormal;
