@@ -52,7 +52,8 @@ namespace VisualComponents.Create3D
     }
 
     /// <summary>
-    /// A placement: a position (P) and yaw, pitch and roll angles (WPR).
+    /// A placement: a position (P) and angles in degrees (WPR) that turn about the fixed X, Y and Z
+    /// axes, in that order.
     /// </summary>
     public class Matrix
     {
@@ -63,6 +64,18 @@ namespace VisualComponents.Create3D
         public void SetP(Vector3 value) { position = value; }
         public Vector3 GetWPR() { return angles; }
         public void SetWPR(Vector3 value) { angles = value; }
+
+        /// <summary>
+        /// Places a point given relative to this placement: turned, then moved.
+        /// </summary>
+        public static Vector3 operator *(Matrix m, Vector3 v)
+        {
+            var rotation = new Matrix3D();
+            rotation.Rotate(new Quaternion(new Vector3D(1, 0, 0), m.angles.X));
+            rotation.Rotate(new Quaternion(new Vector3D(0, 1, 0), m.angles.Y));
+            rotation.Rotate(new Quaternion(new Vector3D(0, 0, 1), m.angles.Z));
+            return (Vector3)rotation.Transform((Point3D)v) + m.position;
+        }
     }
 
     public interface ISimComponent

@@ -212,10 +212,10 @@ namespace Plugin.SnapGraphicsAction
                     if (snappedObject is ISimNode)
                     {
                         var snappedComponent = ((ISimNode)_last_result.VisualObject).Component;
-                        // Endpoints are offset by the component's world position only; its
-                        // rotation is copied into the matrix but not applied to the point.
-                        Vector3 locationStart = endpoints.Item1 + snappedComponent.TransformationInWorld.GetP();
-                        Vector3 locationEnd = endpoints.Item2 + snappedComponent.TransformationInWorld.GetP();
+                        // Endpoints are turned and moved into the world by the component's
+                        // placement, whose rotation the recorded matrices also keep.
+                        Vector3 locationStart = snappedComponent.TransformationInWorld * endpoints.Item1;
+                        Vector3 locationEnd = snappedComponent.TransformationInWorld * endpoints.Item2;
                         Matrix localStartPosition = new Matrix();
                         Matrix localEndPosition = new Matrix();
                         localStartPosition.SetP(locationStart);
@@ -365,7 +365,7 @@ namespace Plugin.SnapGraphicsAction
                 return;
 
 
-            var SnappedObject = ((ISimNode)_last_result.VisualObject).Component;
+            var SnappedObject = (_last_result.VisualObject as ISimNode)?.Component;
             if (SnappedObject == null)
                 return;
 
