@@ -176,10 +176,10 @@ namespace Plugin.SnapGraphicsAction
                 var baseDiameter = 0.1 * pxSize;
 
                 //Sets arrow size separately
-                var headLenght = 4 * pxSize;
+                var headDiameter = 4 * pxSize;
                 var lenght = 60 * pxSize;
 
-                builder.AddCone(origin, normal, baseDiameter, headLenght, lenght, true, true, 8);
+                builder.AddCone(origin, normal, baseDiameter, headDiameter, lenght, true, true, 8);
                 _snappingGraphics.Add(builder.ToMesh(), Colors.White);
                 
                 
@@ -207,32 +207,30 @@ namespace Plugin.SnapGraphicsAction
                     var  endpoints = edge.Endpoints;
                     
                     
-                    var snappedObject = _last_result.VisualObject;
-                    
-                    if (snappedObject is ISimNode)
+                    if (_last_result.VisualObject is ISimNode snappedNode)
                     {
-                        var snappedComponent = ((ISimNode)_last_result.VisualObject).Component;
+                        var snappedComponent = snappedNode.Component;
                         // Endpoints are turned and moved into the world by the component's
                         // placement, whose rotation the recorded matrices also keep.
                         Vector3 locationStart = snappedComponent.TransformationInWorld * endpoints.Item1;
                         Vector3 locationEnd = snappedComponent.TransformationInWorld * endpoints.Item2;
-                        Matrix localStartPosition = new Matrix();
-                        Matrix localEndPosition = new Matrix();
-                        localStartPosition.SetP(locationStart);
-                        localEndPosition.SetP(locationEnd);
-                        localStartPosition.SetWPR(snappedComponent.TransformationInWorld.GetWPR());
-                        localEndPosition.SetWPR(snappedComponent.TransformationInWorld.GetWPR());
+                        Matrix startPosition = new Matrix();
+                        Matrix endPosition = new Matrix();
+                        startPosition.SetP(locationStart);
+                        endPosition.SetP(locationEnd);
+                        startPosition.SetWPR(snappedComponent.TransformationInWorld.GetWPR());
+                        endPosition.SetWPR(snappedComponent.TransformationInWorld.GetWPR());
 
-                        List<Matrix> Positions = new List<Matrix>();
-                        Positions.Add(localStartPosition);
-                        Positions.Add(localEndPosition);
+                        List<Matrix> endpointPositions = new List<Matrix>();
+                        endpointPositions.Add(startPosition);
+                        endpointPositions.Add(endPosition);
 
                         // Each endpoint is drawn and recorded in order, start then end, so the
                         // recorded list grows by two per picked edge.
-                        foreach (var positions in Positions)
+                        foreach (var position in endpointPositions)
                         {
-                        Generate3DGraphicsAfterSnapping(positions);
-                        _recorded_positions.Add(positions);
+                        Generate3DGraphicsAfterSnapping(position);
+                        _recorded_positions.Add(position);
 
 
                         }
@@ -267,8 +265,8 @@ namespace Plugin.SnapGraphicsAction
                 return;
 
 
-            var SnappedObject = ((ISimNode)_last_result.VisualObject).Component;
-            if (SnappedObject == null)
+            var snappedComponent = ((ISimNode)_last_result.VisualObject).Component;
+            if (snappedComponent == null)
                 return;
 
             Point3D origin = new Point3D();
@@ -312,8 +310,7 @@ namespace Plugin.SnapGraphicsAction
 
             }
 
-            var model4 = IoC.Get<IConsoleViewModel>();
-            model4.AppendMessage((Position.GetWPR().Y).ToString());
+            IoC.Get<IConsoleViewModel>().AppendMessage((Position.GetWPR().Y).ToString());
 
         }
 
@@ -365,8 +362,8 @@ namespace Plugin.SnapGraphicsAction
                 return;
 
 
-            var SnappedObject = (_last_result.VisualObject as ISimNode)?.Component;
-            if (SnappedObject == null)
+            var snappedComponent = (_last_result.VisualObject as ISimNode)?.Component;
+            if (snappedComponent == null)
                 return;
 
             foreach (var Position in _recorded_positions)
@@ -467,8 +464,8 @@ namespace Plugin.SnapGraphicsAction
         {
             ICommandRegistry registry = IoC.Get<ICommandRegistry>();
             IUXConfiguration config = IoC.Get<IUXConfiguration>();
-            var smallButton = new UXSiteSetup { UXSiteIdPath = "VcTabTeach/VcRibbonTools", UXSiteType = UXSiteType.LargeGroup };
-            config.RegisterSite(smallButton);
+            var toolsGroup = new UXSiteSetup { UXSiteIdPath = "VcTabTeach/VcRibbonTools", UXSiteType = UXSiteType.LargeGroup };
+            config.RegisterSite(toolsGroup);
 
             var item = registry.FindItem("Snap3DGraphics");
             var setup = new UXSiteSetup { UXSiteIdPath = "VcTabTeach/VcRibbonTools", EntryId = item.Id };
