@@ -56,8 +56,7 @@ using Point3D = System.Windows.Media.Media3D.Point3D;
             if (wpfGraphics.GeometryModel3Ds != null)
                 if (wpfGraphics.GeometryModel3Ds.Count > 0)
                 {
-                    var wpfgeometrys = wpfGraphics.GeometryModel3Ds;
-                    foreach (GeometryModel3D geometrys in wpfgeometrys)
+                    foreach (GeometryModel3D geometrys in wpfGraphics.GeometryModel3Ds)
                     {
                         _visualChildrenGroup.Children.Remove(geometrys);
                     }
